@@ -709,7 +709,7 @@ namespace TouchSetting
                         saveSerialTouchDataToReg();
                     }
                 }
-                return false;
+                return true;
             }
 
             if(!checkAndShowDllNotExist())

@@ -8,7 +8,7 @@ namespace TouchSetting
     {
         public static void MitsubishiUsbRegSetting()
         {
-            RegistryTool.SaveConfig(Registry.LocalMachine, "Drivers", "HID\\LoadClients\\1747_25600\0_4\\13_4\\TouchScreen", 
+            RegistryTool.SaveConfig(Registry.LocalMachine, "Drivers", "HID\\LoadClients\\1747_25600\\0_4\\13_4\\TouchScreen", 
                                     "DLL", "mitsubishi_mtouch_ser_hid.dll");
             RegistryTool.SaveConfig(Registry.LocalMachine, "Drivers", "BuiltIn\\Touch", 
                                     "DLL", "mitsubishi_mtouch_ser_hid.dll");
