@@ -737,8 +737,10 @@ namespace TouchSetting
             RegistryTool.SaveConfig(Registry.LocalMachine, "HARDWARE", 
                 "DEVICEMAP\\TOUCH", "DriverName", strDriverName);
 
-            if (radioButton_ILITEK_USB.Checked) // ILITEK USB touck driver dll, no others
+            if (radioButton_ILITEK_USB.Checked) // ILITEK USB touck driver dll, no calibration data
             {
+                saveSerialTouchDataToReg();
+                saveMitsubishiUsbTouchDataToReg();
                 IliTekUsbClass.IliTekUsbRegSetting();
                 return true;
             }
