@@ -136,6 +136,21 @@ namespace Tests
             Assert.Equal(0x1234u, value);
         }
 
+        [Fact]
+        public void PwmChannel2ReadsItsOwnBits()
+        {
+            OpenWith("32a 1 4\n32a 2 30040f00\n");
+            uint value;
+            Assert.Equal(1, IOControl.GetPwmEnableTrig(2, out value));
+            Assert.Equal(1u, value);
+            IOControl.GetPwmClockDivide(2, out value);
+            Assert.Equal(3u, value);
+            IOControl.GetPwmMode(2, out value);
+            Assert.Equal(0xfu, value);
+            IOControl.GetPwmInverse(2, out value);
+            Assert.Equal(1u, value);
+        }
+
         [Theory]
         [InlineData("277 0 c\n", 3)]
         [InlineData("277 0 f\n", 0)]

@@ -156,6 +156,10 @@ namespace Galvefen
                     retnVal = (readVal & 201326592u) >> 0x1a;
                     return 1;
 
+                case 2:
+                    retnVal = (readVal & 805306368u) >> 0x1c;
+                    return 1;
+
                 case 3:
                     retnVal = (readVal & 3221225472u) >> 30;
                     return 1;
@@ -178,6 +182,10 @@ namespace Galvefen
             {
                 case 0:
                     retnVal = readVal & 1;
+                    return 1;
+
+                case 2:
+                    retnVal = (readVal & 4) >> 2;
                     return 1;
 
                 case 3:
@@ -204,6 +212,10 @@ namespace Galvefen
                     retnVal = (readVal & 131072u) >> 0x11;
                     return 1;
 
+                case 2:
+                    retnVal = (readVal & 262144u) >> 0x12;
+                    return 1;
+
                 case 3:
                     retnVal = (readVal & 524288u) >> 0x13;
                     return 1;
@@ -228,6 +240,10 @@ namespace Galvefen
                     retnVal = (readVal & 240) >> 4;
                     return 1;
 
+                case 2:
+                    retnVal = (readVal & 3840) >> 8;
+                    return 1;
+
                 case 3:
                     retnVal = (readVal & 61440u) >> 12;
                     return 1;
@@ -250,6 +266,10 @@ namespace Galvefen
             {
                 case 1:
                     retnVal = (readVal & 240) >> 4;
+                    return 1;
+
+                case 2:
+                    retnVal = (readVal & 3840) >> 8;
                     return 1;
 
                 case 3:
@@ -392,6 +412,10 @@ namespace Galvefen
             {
                 case 0:
                     retnVal = readVal & 1;
+                    return 1;
+
+                case 2:
+                    retnVal = (readVal & 4) >> 2;
                     return 1;
 
                 case 3:
