@@ -43,7 +43,7 @@ namespace Galvefen
             handle = INVALID_HANDLE_VALUE;
         }
 
-        public int LAST_CODE(int function)
+        public int CTL_CODE(int function)
         {
             return (FILE_DEVICE_UNKNOWN << 16) | (FILE_ANY_ACCESS << 14) | (function << 2) | METHOD_BUFFERED;
         }

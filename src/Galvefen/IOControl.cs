@@ -45,7 +45,7 @@ namespace Galvefen
                 retnVal = 0;
                 return 0;
             }
-            int command = driver.LAST_CODE(def_no);
+            int command = driver.CTL_CODE(def_no);
             byte[] inBuffer = new byte[4];
             byte[] outBuffer = new byte[4];
             int num2 = 0;
@@ -68,7 +68,7 @@ namespace Galvefen
             {
                 return 0;
             }
-            int command = driver.LAST_CODE(def_no);
+            int command = driver.CTL_CODE(def_no);
             byte[] inBuffer = new byte[4];
             byte[] outBuffer = new byte[4];
             int num2 = 0;
