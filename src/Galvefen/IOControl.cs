@@ -112,13 +112,13 @@ namespace Galvefen
                     num = 2;
                     break;
             }
-            return CommonRead(0x325, num, out retnVal);
+            return CommonRead(IOCTL_TSADC_CHANNEL, num, out retnVal);
         }
 
         public static int GetBoardRevisionNumber()
         {
             uint retnVal = 0xff;
-            int num2 = CommonRead(0x277, 0, out retnVal);
+            int num2 = CommonRead(IOCTL_GET_REVISION_NUMBER, 0, out retnVal);
             if (num2 != 1)
             {
                 return 0;
@@ -132,12 +132,12 @@ namespace Galvefen
 
         public static int GetDio(int channel, out uint retnVal)
         {
-            return CommonRead(0x26f, channel, out retnVal);
+            return CommonRead(IOCTL_GPIO_GET_VALUE_DIO, channel, out retnVal);
         }
 
         public static int GetDioOutputEnable(int channel, out uint retnVal)
         {
-            return CommonRead(621, channel, out retnVal);
+            return CommonRead(IOCTL_GPIO_GET_IN_OUT_STATUS, channel, out retnVal);
         }
 
         public static int GetPwmClockDivide(int channel, out uint retnVal)
@@ -145,7 +145,7 @@ namespace Galvefen
             retnVal = 0;
             int retnVal1 = 2; 
             uint readVal;
-            int num2 = CommonRead(810, retnVal1, out readVal);
+            int num2 = CommonRead(IOCTL_PWM_GET_DATA_VALUE, retnVal1, out readVal);
             if (num2 != 1)
             {
                 return 0;
@@ -173,7 +173,7 @@ namespace Galvefen
             retnVal = 0;
             int retnVal1 = 1;
             uint readVal;
-            int num2 = CommonRead(810, retnVal1, out readVal);
+            int num2 = CommonRead(IOCTL_PWM_GET_DATA_VALUE, retnVal1, out readVal);
             if (num2 != 1)
             {
                 return 0;
@@ -201,7 +201,7 @@ namespace Galvefen
             retnVal = 0;
             int retnVal1 = 2;
             uint readVal;
-            int num2 = CommonRead(810, retnVal1, out readVal);
+            int num2 = CommonRead(IOCTL_PWM_GET_DATA_VALUE, retnVal1, out readVal);
             if (num2 != 1)
             {
                 return 0;
@@ -229,7 +229,7 @@ namespace Galvefen
             retnVal = 0;
             int retnVal1 = 3;
             uint readVal;
-            int num2 = CommonRead(810, retnVal1, out readVal);
+            int num2 = CommonRead(IOCTL_PWM_GET_DATA_VALUE, retnVal1, out readVal);
             if (num2 != 1)
             {
                 return 0;
@@ -257,7 +257,7 @@ namespace Galvefen
             retnVal = 0;
             int retnVal1 = 2;
             uint readVal;
-            int num2 = CommonRead(810, retnVal1, out readVal);
+            int num2 = CommonRead(IOCTL_PWM_GET_DATA_VALUE, retnVal1, out readVal);
             if (num2 != 1)
             {
                 return 0;
@@ -334,7 +334,7 @@ namespace Galvefen
                     retnVal1 = 12;
                     break;
             }
-            int num2 = CommonRead(810, retnVal1, out retnVal);
+            int num2 = CommonRead(IOCTL_PWM_GET_DATA_VALUE, retnVal1, out retnVal);
             if (num2 == 1)
             {
                 return 1;
@@ -378,7 +378,7 @@ namespace Galvefen
                     break;
             }
             uint readVal;
-            int num2 = CommonRead(810, retnVal1, out readVal);
+            int num2 = CommonRead(IOCTL_PWM_GET_DATA_VALUE, retnVal1, out readVal);
             if (num2 != 1)
             {
                 return 0;
@@ -403,7 +403,7 @@ namespace Galvefen
             retnVal = 0;
             int retnVal1 = 0;
             uint readVal;
-            int num2 = CommonRead(810, retnVal1, out readVal);
+            int num2 = CommonRead(IOCTL_PWM_GET_DATA_VALUE, retnVal1, out readVal);
             if (num2 != 1)
             {
                 return 0;
@@ -474,53 +474,53 @@ namespace Galvefen
         public static int SetDio(int channel, int bitPos, uint writeVal)
         {
             int num = (channel == 1) ? (0x100 + bitPos) : bitPos;
-            return CommonWrite(0x270, num, writeVal);
+            return CommonWrite(IOCTL_GPIO_SET_VALUE_DIO, num, writeVal);
         }
 
         public static int SetDioByte(int channel, uint writeVal)
         {
             int num = (channel == 1) ? 1 : 0;
-            return CommonWrite(0x271, num, writeVal);
+            return CommonWrite(IOCTL_GPIO_SET_VALUE_DIO_BYTE, num, writeVal);
         }
 
         public static int SetDioOutputEnable(int channel, uint writeVal)
         {
-            return CommonWrite(0x26e, channel, writeVal);
+            return CommonWrite(IOCTL_GPIO_SET_IN_OUT_STATUS, channel, writeVal);
         }
 
         public static int SetPwmClockDivide(int channel, uint outVal)
         {
-            return CommonWrite(0x32e, channel, outVal);
+            return CommonWrite(IOCTL_PWM_SET_CLOCK_DIVIDE_VAL, channel, outVal);
         }
 
         public static int SetPwmEnableTrig(int channel, uint outVal)
         {
-            return CommonWrite(0x32b, channel, outVal);
+            return CommonWrite(IOCTL_PWM_SET_START_STOP, channel, outVal);
         }
 
         public static int SetPwmInverse(int channel, uint outVal)
         {
-            return CommonWrite(0x32d, channel, outVal);
+            return CommonWrite(IOCTL_PWM_SET_INVERSE_VAL, channel, outVal);
         }
 
         public static int SetPwmLoop(int channel, uint outVal)
         {
-            return CommonWrite(0x32f, channel, outVal);
+            return CommonWrite(IOCTL_PWM_SET_LOOP_VAL, channel, outVal);
         }
 
         public static int SetPwmMode(int channel, uint outVal)
         {
-            return CommonWrite(0x32c, channel, outVal);
+            return CommonWrite(IOCTL_PWM_SET_MODE_VAL, channel, outVal);
         }
 
         public static int SetPwmOutReg(int channel, uint outVal)
         {
-            return CommonWrite(0x331, channel, outVal);
+            return CommonWrite(IOCTL_PWM_SET_OUT_REG_VAL, channel, outVal);
         }
 
         public static int SetPwmPstn(int channel, uint outVal)
         {
-            return CommonWrite(0x330, channel, outVal);
+            return CommonWrite(IOCTL_PWM_SET_PSTN_VAL, channel, outVal);
         }
 
         private enum EnumPwm
