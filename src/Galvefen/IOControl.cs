@@ -48,12 +48,12 @@ namespace Galvefen
             int command = driver.CTL_CODE(def_no);
             byte[] inBuffer = new byte[4];
             byte[] outBuffer = new byte[4];
-            int num2 = 0;
+            int bytesReturned = 0;
             inBuffer[0] = (byte)(channel & 0xff);
             inBuffer[1] = (byte)((channel >> 8) & 0xff);
             inBuffer[2] = (byte)((channel >> 0x10) & 0xff);
             inBuffer[3] = (byte)((channel >> 0x18) & 0xff);
-            if (driver.DeviceIoControl(command, inBuffer, outBuffer, ref num2) == 1)
+            if (driver.DeviceIoControl(command, inBuffer, outBuffer, ref bytesReturned) == 1)
             {
                 retnVal = (uint)(((outBuffer[0] | (outBuffer[1] << 8)) | (outBuffer[2] << 0x10)) | (outBuffer[3] << 0x18));
                 return 1;
@@ -71,7 +71,7 @@ namespace Galvefen
             int command = driver.CTL_CODE(def_no);
             byte[] inBuffer = new byte[4];
             byte[] outBuffer = new byte[4];
-            int num2 = 0;
+            int bytesReturned = 0;
             inBuffer[0] = (byte)(channel & 0xff);
             inBuffer[1] = (byte)((channel >> 8) & 0xff);
             inBuffer[2] = (byte)((channel >> 0x10) & 0xff);
@@ -80,7 +80,7 @@ namespace Galvefen
             outBuffer[1] = (byte)((writeVal >> 8) & 0xffL);
             outBuffer[2] = (byte)((writeVal >> 0x10) & 0xffL);
             outBuffer[3] = (byte)((writeVal >> 0x18) & 0xffL);
-            if (driver.DeviceIoControl(command, inBuffer, outBuffer, ref num2) == 1)
+            if (driver.DeviceIoControl(command, inBuffer, outBuffer, ref bytesReturned) == 1)
             {
                 return 1;
             }
@@ -89,37 +89,36 @@ namespace Galvefen
 
         public static int GetAi(int channel, out uint retnVal)
         {
-            int num;
+            int adcChannel;
             switch (channel)
             {
                 case 1:
-                    num = 3;
+                    adcChannel = 3;
                     break;
 
                 case 2:
-                    num = 4;
+                    adcChannel = 4;
                     break;
 
                 case 3:
-                    num = 5;
+                    adcChannel = 5;
                     break;
 
                 case 9:
-                    num = 9;
+                    adcChannel = 9;
                     break;
 
                 default:
-                    num = 2;
+                    adcChannel = 2;
                     break;
             }
-            return CommonRead(IOCTL_TSADC_CHANNEL, num, out retnVal);
+            return CommonRead(IOCTL_TSADC_CHANNEL, adcChannel, out retnVal);
         }
 
         public static int GetBoardRevisionNumber()
         {
             uint retnVal = 0xff;
-            int num2 = CommonRead(IOCTL_GET_REVISION_NUMBER, 0, out retnVal);
-            if (num2 != 1)
+            if (CommonRead(IOCTL_GET_REVISION_NUMBER, 0, out retnVal) != 1)
             {
                 return 0;
             }
@@ -143,10 +142,8 @@ namespace Galvefen
         public static int GetPwmClockDivide(int channel, out uint retnVal)
         {
             retnVal = 0;
-            int retnVal1 = 2; 
             uint readVal;
-            int num2 = CommonRead(IOCTL_PWM_GET_DATA_VALUE, retnVal1, out readVal);
-            if (num2 != 1)
+            if (CommonRead(IOCTL_PWM_GET_DATA_VALUE, (int)EnumPwm.ENUM_PwmMode, out readVal) != 1)
             {
                 return 0;
             }
@@ -171,10 +168,8 @@ namespace Galvefen
         public static int GetPwmEnableTrig(int channel, out uint retnVal)
         {
             retnVal = 0;
-            int retnVal1 = 1;
             uint readVal;
-            int num2 = CommonRead(IOCTL_PWM_GET_DATA_VALUE, retnVal1, out readVal);
-            if (num2 != 1)
+            if (CommonRead(IOCTL_PWM_GET_DATA_VALUE, (int)EnumPwm.ENUM_PwmEn, out readVal) != 1)
             {
                 return 0;
             }
@@ -199,10 +194,8 @@ namespace Galvefen
         public static int GetPwmInverse(int channel, out uint retnVal)
         {
             retnVal = 0;
-            int retnVal1 = 2;
             uint readVal;
-            int num2 = CommonRead(IOCTL_PWM_GET_DATA_VALUE, retnVal1, out readVal);
-            if (num2 != 1)
+            if (CommonRead(IOCTL_PWM_GET_DATA_VALUE, (int)EnumPwm.ENUM_PwmMode, out readVal) != 1)
             {
                 return 0;
             }
@@ -227,10 +220,8 @@ namespace Galvefen
         public static int GetPwmLoop(int channel, out uint retnVal)
         {
             retnVal = 0;
-            int retnVal1 = 3;
             uint readVal;
-            int num2 = CommonRead(IOCTL_PWM_GET_DATA_VALUE, retnVal1, out readVal);
-            if (num2 != 1)
+            if (CommonRead(IOCTL_PWM_GET_DATA_VALUE, (int)EnumPwm.ENUM_PwmLoop, out readVal) != 1)
             {
                 return 0;
             }
@@ -255,10 +246,8 @@ namespace Galvefen
         public static int GetPwmMode(int channel, out uint retnVal)
         {
             retnVal = 0;
-            int retnVal1 = 2;
             uint readVal;
-            int num2 = CommonRead(IOCTL_PWM_GET_DATA_VALUE, retnVal1, out readVal);
-            if (num2 != 1)
+            if (CommonRead(IOCTL_PWM_GET_DATA_VALUE, (int)EnumPwm.ENUM_PwmMode, out readVal) != 1)
             {
                 return 0;
             }
@@ -283,59 +272,58 @@ namespace Galvefen
         public static int GetPwmOutReg(int channel, out uint retnVal)
         {
             retnVal = 0;
-            int retnVal1 = 2;
+            EnumPwm dataItem;
             switch (channel)
             {
                 case 1:
-                    retnVal1 = 13;
+                    dataItem = EnumPwm.ENUM_PwmOutRegA2;
                     break;
 
                 case 2:
-                    retnVal1 = 14;
+                    dataItem = EnumPwm.ENUM_PwmOutRegA3;
                     break;
 
                 case 3:
-                    retnVal1 = 15;
+                    dataItem = EnumPwm.ENUM_PwmOutRegA4;
                     break;
 
                 case 4:
-                    retnVal1 = 16;
+                    dataItem = EnumPwm.ENUM_PwmOutRegB1;
                     break;
 
                 case 5:
-                    retnVal1 = 17;
+                    dataItem = EnumPwm.ENUM_PwmOutRegB2;
                     break;
 
                 case 6:
-                    retnVal1 = 18;
+                    dataItem = EnumPwm.ENUM_PwmOutRegB3;
                     break;
 
                 case 7:
-                    retnVal1 = 19;
+                    dataItem = EnumPwm.ENUM_PwmOutRegB4;
                     break;
 
                 case 12:
-                    retnVal1 = 24;
+                    dataItem = EnumPwm.ENUM_PwmOutRegD1;
                     break;
 
                 case 13:
-                    retnVal1 = 25;
+                    dataItem = EnumPwm.ENUM_PwmOutRegD2;
                     break;
 
                 case 14:
-                    retnVal1 = 26;
+                    dataItem = EnumPwm.ENUM_PwmOutRegD3;
                     break;
 
                 case 15:
-                    retnVal1 = 27;
+                    dataItem = EnumPwm.ENUM_PwmOutRegD4;
                     break;
 
                 default:
-                    retnVal1 = 12;
+                    dataItem = EnumPwm.ENUM_PwmOutRegA1;
                     break;
             }
-            int num2 = CommonRead(IOCTL_PWM_GET_DATA_VALUE, retnVal1, out retnVal);
-            if (num2 == 1)
+            if (CommonRead(IOCTL_PWM_GET_DATA_VALUE, (int)dataItem, out retnVal) == 1)
             {
                 return 1;
             }
@@ -345,41 +333,40 @@ namespace Galvefen
         public static int GetPwmPstn(int channel, out uint retnVal)
         {
             retnVal = 0;
-            int retnVal1 = 2;
+            EnumPwm dataItem;
             switch (channel)
             {
                 case 2:
                 case 3:
-                    retnVal1 = 5;
+                    dataItem = EnumPwm.ENUM_PwmAPstn34;
                     break;
 
                 case 4:
                 case 5:
-                    retnVal1 = 6;
+                    dataItem = EnumPwm.ENUM_PwmBPstn12;
                     break;
 
                 case 6:
                 case 7:
-                    retnVal1 = 7;
+                    dataItem = EnumPwm.ENUM_PwmBPstn34;
                     break;
 
                 case 12:
                 case 13:
-                    retnVal1 = 10;
+                    dataItem = EnumPwm.ENUM_PwmDPstn12;
                     break;
 
                 case 14:
                 case 15:
-                    retnVal1 = 11;
+                    dataItem = EnumPwm.ENUM_PwmDPstn34;
                     break;
 
                 default:
-                    retnVal1 = 4;
+                    dataItem = EnumPwm.ENUM_PwmAPstn12;
                     break;
             }
             uint readVal;
-            int num2 = CommonRead(IOCTL_PWM_GET_DATA_VALUE, retnVal1, out readVal);
-            if (num2 != 1)
+            if (CommonRead(IOCTL_PWM_GET_DATA_VALUE, (int)dataItem, out readVal) != 1)
             {
                 return 0;
             }
@@ -401,10 +388,8 @@ namespace Galvefen
         public static int GetPwmStatus(int channel, out uint retnVal)
         {
             retnVal = 0;
-            int retnVal1 = 0;
             uint readVal;
-            int num2 = CommonRead(IOCTL_PWM_GET_DATA_VALUE, retnVal1, out readVal);
-            if (num2 != 1)
+            if (CommonRead(IOCTL_PWM_GET_DATA_VALUE, (int)EnumPwm.ENUM_PwmSt, out readVal) != 1)
             {
                 return 0;
             }
@@ -473,14 +458,14 @@ namespace Galvefen
 
         public static int SetDio(int channel, int bitPos, uint writeVal)
         {
-            int num = (channel == 1) ? (0x100 + bitPos) : bitPos;
-            return CommonWrite(IOCTL_GPIO_SET_VALUE_DIO, num, writeVal);
+            int dioBit = (channel == 1) ? (0x100 + bitPos) : bitPos;
+            return CommonWrite(IOCTL_GPIO_SET_VALUE_DIO, dioBit, writeVal);
         }
 
         public static int SetDioByte(int channel, uint writeVal)
         {
-            int num = (channel == 1) ? 1 : 0;
-            return CommonWrite(IOCTL_GPIO_SET_VALUE_DIO_BYTE, num, writeVal);
+            int port = (channel == 1) ? 1 : 0;
+            return CommonWrite(IOCTL_GPIO_SET_VALUE_DIO_BYTE, port, writeVal);
         }
 
         public static int SetDioOutputEnable(int channel, uint writeVal)
