@@ -51,11 +51,11 @@ namespace Galvefen
             int bytesReturned = 0;
             inBuffer[0] = (byte)(channel & 0xff);
             inBuffer[1] = (byte)((channel >> 8) & 0xff);
-            inBuffer[2] = (byte)((channel >> 0x10) & 0xff);
-            inBuffer[3] = (byte)((channel >> 0x18) & 0xff);
+            inBuffer[2] = (byte)((channel >> 16) & 0xff);
+            inBuffer[3] = (byte)((channel >> 24) & 0xff);
             if (driver.DeviceIoControl(command, inBuffer, outBuffer, ref bytesReturned) == 1)
             {
-                retnVal = (uint)(((outBuffer[0] | (outBuffer[1] << 8)) | (outBuffer[2] << 0x10)) | (outBuffer[3] << 0x18));
+                retnVal = (uint)(outBuffer[0] | (outBuffer[1] << 8) | (outBuffer[2] << 16) | (outBuffer[3] << 24));
                 return 1;
             }
             retnVal = 0;
@@ -74,12 +74,12 @@ namespace Galvefen
             int bytesReturned = 0;
             inBuffer[0] = (byte)(channel & 0xff);
             inBuffer[1] = (byte)((channel >> 8) & 0xff);
-            inBuffer[2] = (byte)((channel >> 0x10) & 0xff);
-            inBuffer[3] = (byte)((channel >> 0x18) & 0xff);
-            outBuffer[0] = (byte)(writeVal & 0xffL);
-            outBuffer[1] = (byte)((writeVal >> 8) & 0xffL);
-            outBuffer[2] = (byte)((writeVal >> 0x10) & 0xffL);
-            outBuffer[3] = (byte)((writeVal >> 0x18) & 0xffL);
+            inBuffer[2] = (byte)((channel >> 16) & 0xff);
+            inBuffer[3] = (byte)((channel >> 24) & 0xff);
+            outBuffer[0] = (byte)(writeVal & 0xff);
+            outBuffer[1] = (byte)((writeVal >> 8) & 0xff);
+            outBuffer[2] = (byte)((writeVal >> 16) & 0xff);
+            outBuffer[3] = (byte)((writeVal >> 24) & 0xff);
             if (driver.DeviceIoControl(command, inBuffer, outBuffer, ref bytesReturned) == 1)
             {
                 return 1;
@@ -126,7 +126,7 @@ namespace Galvefen
             {
                 return 0;
             }
-            return (15 - ((int)retnVal));
+            return 15 - (int)retnVal;
         }
 
         public static int GetDio(int channel, out uint retnVal)
@@ -150,18 +150,18 @@ namespace Galvefen
             switch (channel)
             {
                 case 1:
-                    retnVal = (readVal & 201326592u) >> 0x1a;
+                    retnVal = (readVal & 0x0c000000) >> 26;
                     return 1;
 
                 case 2:
-                    retnVal = (readVal & 805306368u) >> 0x1c;
+                    retnVal = (readVal & 0x30000000) >> 28;
                     return 1;
 
                 case 3:
-                    retnVal = (readVal & 3221225472u) >> 30;
+                    retnVal = (readVal & 0xc0000000) >> 30;
                     return 1;
             }
-            retnVal = (readVal & 50331648u) >> 0x18;
+            retnVal = (readVal & 0x03000000) >> 24;
             return 1;
         }
 
@@ -202,18 +202,18 @@ namespace Galvefen
             switch (channel)
             {
                 case 1:
-                    retnVal = (readVal & 131072u) >> 0x11;
+                    retnVal = (readVal & 0x20000) >> 17;
                     return 1;
 
                 case 2:
-                    retnVal = (readVal & 262144u) >> 0x12;
+                    retnVal = (readVal & 0x40000) >> 18;
                     return 1;
 
                 case 3:
-                    retnVal = (readVal & 524288u) >> 0x13;
+                    retnVal = (readVal & 0x80000) >> 19;
                     return 1;
             }
-            retnVal = (readVal & 65536u) >> 0x10;
+            retnVal = (readVal & 0x10000) >> 16;
             return 1;
         }
 
@@ -228,18 +228,18 @@ namespace Galvefen
             switch (channel)
             {
                 case 1:
-                    retnVal = (readVal & 240) >> 4;
+                    retnVal = (readVal & 0xf0) >> 4;
                     return 1;
 
                 case 2:
-                    retnVal = (readVal & 3840) >> 8;
+                    retnVal = (readVal & 0xf00) >> 8;
                     return 1;
 
                 case 3:
-                    retnVal = (readVal & 61440u) >> 12;
+                    retnVal = (readVal & 0xf000) >> 12;
                     return 1;
             }
-            retnVal = readVal & 15;
+            retnVal = readVal & 0xf;
             return 1;
         }
 
@@ -254,18 +254,18 @@ namespace Galvefen
             switch (channel)
             {
                 case 1:
-                    retnVal = (readVal & 240) >> 4;
+                    retnVal = (readVal & 0xf0) >> 4;
                     return 1;
 
                 case 2:
-                    retnVal = (readVal & 3840) >> 8;
+                    retnVal = (readVal & 0xf00) >> 8;
                     return 1;
 
                 case 3:
-                    retnVal = (readVal & 61440u) >> 12;
+                    retnVal = (readVal & 0xf000) >> 12;
                     return 1;
             }
-            retnVal = readVal & 15;
+            retnVal = readVal & 0xf;
             return 1;
         }
 
@@ -378,7 +378,7 @@ namespace Galvefen
                 case 7:
                 case 13:
                 case 15:
-                    retnVal = (readVal & 0xffff0000) >> 0x10;
+                    retnVal = (readVal & 0xffff0000) >> 16;
                     return 1;
             }
             retnVal = readVal & 0xffff;
@@ -426,7 +426,7 @@ namespace Galvefen
 
         private static void InitAo(int channel)
         {
-            if (((channel >= 0) && (channel <= 1)) && !bInitAo[channel])
+            if (channel >= 0 && channel <= 1 && !bInitAo[channel])
             {
                 SetPwmMode(channel, 1);
                 SetPwmClockDivide(channel, 0);
