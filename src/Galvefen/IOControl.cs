@@ -149,15 +149,15 @@ namespace Galvefen
             }
             switch (channel)
             {
-                case 1:
+                case ENUM_PWM_B_CHANNEL:
                     retnVal = (readVal & 0x0c000000) >> 26;
                     return 1;
 
-                case 2:
+                case ENUM_PWM_C_CHANNEL:
                     retnVal = (readVal & 0x30000000) >> 28;
                     return 1;
 
-                case 3:
+                case ENUM_PWM_D_CHANNEL:
                     retnVal = (readVal & 0xc0000000) >> 30;
                     return 1;
             }
@@ -175,15 +175,15 @@ namespace Galvefen
             }
             switch (channel)
             {
-                case 0:
+                case ENUM_PWM_A_CHANNEL:
                     retnVal = readVal & 1;
                     return 1;
 
-                case 2:
+                case ENUM_PWM_C_CHANNEL:
                     retnVal = (readVal & 4) >> 2;
                     return 1;
 
-                case 3:
+                case ENUM_PWM_D_CHANNEL:
                     retnVal = (readVal & 8) >> 3;
                     return 1;
             }
@@ -201,15 +201,15 @@ namespace Galvefen
             }
             switch (channel)
             {
-                case 1:
+                case ENUM_PWM_B_CHANNEL:
                     retnVal = (readVal & 0x20000) >> 17;
                     return 1;
 
-                case 2:
+                case ENUM_PWM_C_CHANNEL:
                     retnVal = (readVal & 0x40000) >> 18;
                     return 1;
 
-                case 3:
+                case ENUM_PWM_D_CHANNEL:
                     retnVal = (readVal & 0x80000) >> 19;
                     return 1;
             }
@@ -227,15 +227,15 @@ namespace Galvefen
             }
             switch (channel)
             {
-                case 1:
+                case ENUM_PWM_B_CHANNEL:
                     retnVal = (readVal & 0xf0) >> 4;
                     return 1;
 
-                case 2:
+                case ENUM_PWM_C_CHANNEL:
                     retnVal = (readVal & 0xf00) >> 8;
                     return 1;
 
-                case 3:
+                case ENUM_PWM_D_CHANNEL:
                     retnVal = (readVal & 0xf000) >> 12;
                     return 1;
             }
@@ -253,15 +253,15 @@ namespace Galvefen
             }
             switch (channel)
             {
-                case 1:
+                case ENUM_PWM_B_CHANNEL:
                     retnVal = (readVal & 0xf0) >> 4;
                     return 1;
 
-                case 2:
+                case ENUM_PWM_C_CHANNEL:
                     retnVal = (readVal & 0xf00) >> 8;
                     return 1;
 
-                case 3:
+                case ENUM_PWM_D_CHANNEL:
                     retnVal = (readVal & 0xf000) >> 12;
                     return 1;
             }
@@ -395,15 +395,15 @@ namespace Galvefen
             }
             switch (channel)
             {
-                case 0:
+                case ENUM_PWM_A_CHANNEL:
                     retnVal = readVal & 1;
                     return 1;
 
-                case 2:
+                case ENUM_PWM_C_CHANNEL:
                     retnVal = (readVal & 4) >> 2;
                     return 1;
 
-                case 3:
+                case ENUM_PWM_D_CHANNEL:
                     retnVal = (readVal & 8) >> 3;
                     return 1;
             }
