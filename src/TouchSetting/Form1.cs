@@ -819,7 +819,7 @@ namespace TouchSetting
 
             getAndSaveChipTouchData();
 
-            string strPowerReset = string.Format("\\Tools\\PowerReset.exe");
+            string strPowerReset = "\\Tools\\PowerReset.exe";
 
             if (File.Exists(strPowerReset))
             {
@@ -836,8 +836,7 @@ namespace TouchSetting
 
         private bool checkSettingChanged()
         {
-            int nManual = 0;
-            nManual = radioButton_ManualSelection.Checked ? 1 : 0;
+            int nManual = radioButton_ManualSelection.Checked ? 1 : 0;
 
             if (nTouchSelectionOld != nManual)
                 return true;
